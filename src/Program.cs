@@ -14,3 +14,13 @@ internal static class Startup
         Application.SetHighDpiMode(HighDpiMode.SystemAware);
     }
 }
+
+internal static class Program
+{
+    [STAThread]
+    private static int Main()
+    {
+        Startup.ConfigureApplication();
+        return DokanInstaller.EnsureDokanInstalled() ? 0 : 1;
+    }
+}
