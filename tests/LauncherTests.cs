@@ -3,15 +3,18 @@ using Xunit;
 
 namespace Launcher.Tests;
 
-public class LauncherTests
+public class LauncherTests : IDisposable
 {
+    private static readonly string StandInSetup = Path.Combine(AppContext.BaseDirectory, "DokanSetup.exe");
     private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
     public LauncherTests()
     {
         File.Copy(Path.Combine(AppContext.BaseDirectory, "Launcher.exe"), Path.Combine(dir, "Launcher.exe"));
-        Sh("rm -f /usr/lib/dokan2.dll");
+        Dispose();
     }
+
+    public void Dispose() => Sh("rm -f /usr/lib/dokan2.dll");
 
     private static string Sh(string command)
     {
@@ -35,10 +38,52 @@ public class LauncherTests
             }
             Sh($"xdotool windowfocus --sync {window} key {titlesAndKeys[i + 1]}");
         }
-        Assert.True(launcher.WaitForExit(30000));
+        bool exited = launcher.WaitForExit(30000);
+        if (!exited)
+        {
+            launcher.Kill();
+        }
+
+        Assert.True(exited);
         return launcher.ExitCode;
     }
 
+    private void CopyStandInSetup() => Sh($"cp {StandInSetup} {dir}");
+
     [Fact]
     public void WithoutDokanOrSetupShowsNotDetectedAndExits1() => Assert.Equal(1, Run("DocLock", "Return"));
+
+    [Fact]
+    public void LoadableDokanExits0WithoutBox()
+    {
+        Sh(StandInSetup);
+        Assert.Equal(0, Run());
+    }
+
+    [Fact]
+    public void YesRunsSetupAndThenDokanLoads()
+    {
+        CopyStandInSetup();
+        Assert.Equal(0, Run("DocLock .+", "Return"));
+    }
+
+    [Fact]
+    public void NoLeavesSetupUnrun()
+    {
+        CopyStandInSetup();
+        Assert.Equal(1, Run("DocLock .+", "Tab Return"));
+        Assert.False(File.Exists("/usr/lib/dokan2.dll"));
+    }
+
+    // With its run bit the setup runs but installs nothing (restart message); without it, it cannot start (failure message).
+    [Theory]
+    [InlineData("+x", true)]
+    [InlineData("-x", false)]
+    public void SetupThatLeavesDokanUnloadableExits1(string mode, bool runs)
+    {
+        File.WriteAllText(Path.Combine(dir, "DokanSetup.exe"), $"#!/bin/sh\ntouch {dir}/ran\n");
+        Sh($"chmod {mode} {dir}/DokanSetup.exe");
+        Assert.Equal(1, Run("DocLock .+", "Return", "DocLock", "Return"));
+        Assert.Equal(runs, File.Exists(Path.Combine(dir, "ran")));
+    }
 }
