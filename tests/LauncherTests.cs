@@ -38,6 +38,7 @@ public class LauncherTests : IDisposable
             }
             Sh($"xdotool windowfocus --sync {window} key {titlesAndKeys[i + 1]}");
         }
+
         bool exited = launcher.WaitForExit(30000);
         if (!exited)
         {
